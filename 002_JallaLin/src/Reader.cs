@@ -1,0 +1,25 @@
+using System.IO;
+
+namespace JallaLin
+{
+	/// <summary>
+	/// Thin static wrappers over System.IO.File; exceptions propagate to the caller.
+	/// </summary>
+	public class Reader
+	{
+		public static byte[] ReadBytes( string file )
+		{
+			return File.ReadAllBytes( file );
+		}
+		
+		public static string[] ReadLines( string file )
+		{
+			return File.ReadAllLines( file );
+		}
+		
+		public static bool FileExists( string path )
+		{
+			return File.Exists( path );
+		}
+	}
+}
