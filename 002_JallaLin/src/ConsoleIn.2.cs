@@ -3,17 +3,8 @@ using System.Windows.Forms;
 
 namespace JallaLin {
 
-    public class ConsoleIn {
+    public partial class ConsoleIn {
     
-        /// <summary>
-        /// ReadLine returns null at end of input, and Trim then throws.
-        /// </summary>
-        public static string GetStringInput() {
-            string str = Console.ReadLine();
-            str = str.Trim();
-            return str;
-        }
-        
         /// <summary>
         /// Throws FormatException when the input is not a whole number.
         /// </summary>

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace JallaLin
 {
-	public class ConsoleIn
+	public partial class ConsoleIn
 	{
 
 	    public delegate void UpdateProgressBarDelegate(

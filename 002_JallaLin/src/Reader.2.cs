@@ -2,12 +2,8 @@ using System;
 using System.IO;
 
 namespace JallaLin {
-    public class Reader {
+    public partial class Reader {
     
-        public static bool FileExists(string file_name) {
-            return File.Exists(file_name);
-        }
-        
         public static string[] ReadLines(string file_name) {
             try {
                 string[] contents = File.ReadAllLines(file_name);

@@ -5,16 +5,11 @@ namespace JallaLin
 	/// <summary>
 	/// Thin static wrappers over System.IO.File; exceptions propagate to the caller.
 	/// </summary>
-	public class Reader
+	public partial class Reader
 	{
 		public static byte[] ReadBytes( string file )
 		{
 			return File.ReadAllBytes( file );
-		}
-		
-		public static string[] ReadLines( string file )
-		{
-			return File.ReadAllLines( file );
 		}
 		
 		public static bool FileExists( string path )
