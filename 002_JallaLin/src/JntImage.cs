@@ -139,9 +139,12 @@ namespace JallaLin
 			return maj + "." + min + "." + rev;
 		}
 		
+		/// <summary>
+		/// Reads the flags as a 16-bit hex word, with or without "0x"; "0x0003" gives 3.
+		/// </summary>
 		private ushort FlagsNum( string flg )
 		{
-			return 0;
+			return (ushort)Binary.HexToInt( flg );
 		}
 		
 	}
