@@ -110,7 +110,7 @@ namespace JallaLin
 				if( !api.WriteEeprom( com , 121008 + jntImg.BootAddr , null_2bytes , wr_sleep_ms ) )
 						return false;
 						
-				if( !api.WriteEeprom( com , 121008 + jntImg.BootAddr , null_2bytes , wr_sleep_ms ) )
+				if( !api.WriteEeprom( com , 121010 + jntImg.BootAddr , null_2bytes , wr_sleep_ms ) )
 						return false;
 			}
 			

@@ -7,7 +7,8 @@ using JallaLin;
 
 namespace JallaLin {
     /// <summary>
-    /// Received bytes are queued by the DataReceived handler and read off the head of the queue.
+    /// Received bytes are queued by the DataReceived handler (under Mono, by HasByte) and read off the head
+    /// of the queue.
     /// </summary>
     public class Serial : ISerial {
 
@@ -91,6 +92,8 @@ namespace JallaLin {
         }
 
         public bool HasByte() {
+          // Mono never raises DataReceived, so the waiting bytes are queued here instead.
+          if (Type.GetType("Mono.Runtime") != null) ReceivedInterrupt(port, null);
           return list.Size() > 0;
         }
         
