@@ -355,8 +355,8 @@ namespace JallaLin {
 			}
 			// make several attempts (the api might timeout due connection reset)
 			int retry = maxtries;
-			// A reply that parses but does not match the address, count and checksum neither
-			// returns nor decrements retry, so the loop requests again without limit.
+			// A reply that parses but does not match the address, count and checksum costs a try
+			// like a failed request.
 			while(retry > 0)
 			try {
 				// set command via string
@@ -379,6 +379,7 @@ namespace JallaLin {
 						System.Console.WriteLine("\t[OK]");
 					return true;
 				}
+				throw new Exception("reply does not match");
 			} catch {
 				retry--;
 				System.Console.WriteLine("trying again ["+retry+"]");

@@ -1,16 +1,17 @@
 // Stand-in for a JNT device (not its firmware): it holds an EEPROM and a few settings in memory and answers
-// the text command link on a serial line from them. Start it on one end of stubs/serial-line with
-// libptyioctl.so preloaded: mono JntDevice.exe --serial PATH
+// the text command link on a serial line and the EEPROM API over HTTP from them. Start it on one end of
+// stubs/serial-line with libptyioctl.so preloaded, on an HTTP port of 127.0.0.1, or both:
+// mono JntDevice.exe [--serial PATH] [--http PORT]
 using System;
-using System.IO.Ports;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace Stubs
 {
-    public class JntDevice
+    public class JntDevice : SerialEnd
     {
         public byte[] Eeprom = Enumerable.Repeat((byte)0xFF, 256 * 1024).ToArray();
         public string Id = "JNT-0001";
@@ -20,40 +21,60 @@ namespace Stubs
         public string Ip = "0.0.0.0";
         public string Date = "", Time = "", AmPm = "";
 
-        private SerialPort port;
-        private Thread serialThread;
-        private volatile bool running;
-
-        public void OpenSerial(string path)
-        {
-            port = new SerialPort(path, 115200);
-            port.ReadTimeout = 100;
-            port.Open();
-            port.DiscardInBuffer();
-            running = true;
-            serialThread = new Thread(ServeSerial) { IsBackground = true };
-            serialThread.Start();
-        }
-
-        public void Stop()
-        {
-            running = false;
-            if (serialThread != null) serialThread.Join();
-        }
-
-        private void ServeSerial()
+        protected override void Serve()
         {
             string line = "";
-            while (running)
+            int b;
+            while ((b = Next()) != '\n') line += (char)b;
+            string reply = Answer(line.TrimEnd('\r'));
+            if (reply != null) port.Write(reply + "\r\n");
+        }
+
+        private HttpListener listener;
+
+        public void StartHttp(int port)
+        {
+            listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(ServeHttp) { IsBackground = true }.Start();
+        }
+
+        public void StopHttp()
+        {
+            listener.Close();
+        }
+
+        private void ServeHttp()
+        {
+            while (listener.IsListening)
             {
-                int b;
-                try { b = port.ReadByte(); } catch (TimeoutException) { continue; }
-                if (b != '\n') { line += (char)b; continue; }
-                string reply = Answer(line.TrimEnd('\r'));
-                line = "";
-                if (reply != null) port.Write(reply + "\r\n");
+                HttpListenerContext context;
+                try { context = listener.GetContext(); } catch (Exception) { return; }
+                string reply = AnswerHttp(context.Request.Url.AbsolutePath, Uri.UnescapeDataString(context.Request.Url.Query.TrimStart('?')));
+                Console.WriteLine("http: " + context.Request.RawUrl + " -> " + reply);
+                if (reply == null) context.Response.StatusCode = 400;
+                byte[] body = Encoding.ASCII.GetBytes(reply ?? "bad request");
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
             }
-            port.Close();
+        }
+
+        // "get|hex|addr|count" and "set|hex|addr|count|hex" on /api/eeprom; null for a bad request
+        public string AnswerHttp(string path, string query)
+        {
+            if (path == "/test") return "JNT device stand-in";
+            string[] fields = query.Split('|');
+            try
+            {
+                if (path == "/api/eeprom" && fields.Length == 4 && fields[0] == "get" && fields[1] == "hex")
+                    return "ok|" + query + "|" + ReadHex(int.Parse(fields[2]), int.Parse(fields[3]));
+                if (path == "/api/eeprom" && fields.Length == 5 && fields[0] == "set" && fields[1] == "hex")
+                    return "ok|set|hex|" + fields[2] + "|" + fields[3] + "|" + WriteHex(int.Parse(fields[2]), int.Parse(fields[3]), fields[4]);
+            }
+            catch (FormatException) { }
+            catch (ArgumentException) { }
+            return null;
         }
 
         public string Answer(string command)
@@ -124,6 +145,7 @@ namespace Stubs
             JntDevice device = new JntDevice();
             for (int i = 0; i + 1 < args.Length; i += 2)
                 if (args[i] == "--serial") device.OpenSerial(args[i + 1]);
+                else if (args[i] == "--http") device.StartHttp(int.Parse(args[i + 1]));
             Console.WriteLine("JNT device stand-in ready");
             Thread.Sleep(Timeout.Infinite);
         }
