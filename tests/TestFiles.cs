@@ -27,23 +27,32 @@ namespace Tests
             return ":" + string.Concat(all.Select(b => b.ToString("X2"))) + sum.ToString("X2");
         }
 
-        // a .hex of count data bytes in records of 16, and the end record
-        public static string Hex(string dir, int count)
+        // the data records of count bytes, in records of 16 from address 0, with the extended address
+        // record 0x1000 before 0x10000
+        public static string[] Records(int count)
         {
             byte[] data = Data(count);
-            var lines = Enumerable.Range(0, (count + 15) / 16)
-                .Select(r => Record(r * 16, 0, data.Skip(r * 16).Take(16).ToArray()))
-                .Concat(new[] { ":00000001FF" });
-            string path = Path.Combine(dir, "image.hex");
+            return Enumerable.Range(0, (count + 15) / 16)
+                .SelectMany(r => (r == 0x1000 ? new[] { ":020000021000EC" } : new string[0])
+                    .Concat(new[] { Record(r * 16, 0, data.Skip(r * 16).Take(16).ToArray()) })).ToArray();
+        }
+
+        public static string Write(string dir, string name, params string[] lines)
+        {
+            string path = Path.Combine(dir, name);
             File.WriteAllLines(path, lines);
             return path;
         }
 
+        // a .hex of count data bytes and the end record
+        public static string Hex(string dir, int count)
+        {
+            return Write(dir, "image.hex", Records(count).Concat(new[] { ":00000001FF" }).ToArray());
+        }
+
         public static string Params(string dir, params string[] lines)
         {
-            string path = Path.Combine(dir, "image.txt");
-            File.WriteAllLines(path, lines);
-            return path;
+            return Write(dir, "image.txt", lines);
         }
     }
 }
