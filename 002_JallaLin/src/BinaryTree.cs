@@ -166,12 +166,11 @@ namespace JallaLin {
                             parent.SetLeftChild(new_root);
                         else
                             parent.SetRightChild(new_root);
+                        // Unlinks the successor from its old place; its old parent takes the
+                        // successor's right subtree in its place.
+                        parent_node.SetLeftChild(new_root.GetRightChild());
                         new_root.SetLeftChild(node.GetLeftChild());
                         new_root.SetRightChild(node.GetRightChild());
-                        // Unlinks the successor from its old place. Any right subtree the
-                        // successor had is replaced by node's right child in the line above, so it
-                        // is not carried over.
-                        parent_node.SetLeftChild(null);
                     }
                 }
             
