@@ -14,6 +14,7 @@ namespace JallaLin {
 
         private SerialPort port = new SerialPort();
         private LinkedList<Hex> list = new LinkedList<Hex>();
+        private static bool mono = Type.GetType("Mono.Runtime") != null;
         
         public string GetPort() {
             return port.PortName;
@@ -93,7 +94,7 @@ namespace JallaLin {
 
         public bool HasByte() {
           // Mono never raises DataReceived, so the waiting bytes are queued here instead.
-          if (Type.GetType("Mono.Runtime") != null) ReceivedInterrupt(port, null);
+          if (mono) ReceivedInterrupt(port, null);
           return list.Size() > 0;
         }
         
