@@ -126,6 +126,13 @@ namespace Tests
             Assert.Equal(0, device.ActiveScene);
             Assert.Equal(Color.White, box.BackColor);
             Assert.Equal("Scene 3", button.Text);
+
+            // the device gives "070" back as 70: the refill leaves the button recalling
+            box.Text = "070";
+            button.PerformClick();
+            Assert.Equal("70", box.Text);
+            button.PerformClick();
+            Assert.Equal(3, device.ActiveScene);
         }
     }
 }

@@ -99,11 +99,14 @@ namespace ALMS20L
                     if (recv.IndexOf("\n")>0) recv = recv.Split('\n')[0]; 
                     recv = recv.Trim();
                     System.Console.WriteLine("recv: "+recv+", len: "+num_recv);
-                    Telnet.Close();
                 }
             }
             catch
             {
+            }
+            finally
+            {
+                Telnet.Close();
             }
             return recv;
         }
@@ -131,13 +134,15 @@ namespace ALMS20L
                 myVisuals.get_percent_textbox(scene, 0, 1).Text = percent2.ToString();
                 myVisuals.get_percent_textbox(scene, 1, 1).Text = percent3.ToString();
                 myVisuals.get_seconds_textbox(scene).Text           = seconds.ToString();
-                // Resets the yellow edited marker once the device values are shown again.
+                // Resets the yellow edited marker and the recall mode once the device values are
+                // shown again, since the fills above run the change handlers.
                 myVisuals.get_percent_textbox(scene, 0, 0).BackColor = Color.White;
                 myVisuals.get_percent_textbox(scene, 1, 0).BackColor = Color.White;
                 myVisuals.get_percent_textbox(scene, 0, 1).BackColor = Color.White;
                 myVisuals.get_percent_textbox(scene, 1, 1).BackColor = Color.White;
                 myVisuals.get_seconds_textbox(scene).BackColor          = Color.White;
                 myVisuals.set_scene_button_text(scene, "Scene "+(scene+1));
+                button_modes[scene] = false;
             }
         }
 
