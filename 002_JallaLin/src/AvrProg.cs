@@ -8,7 +8,8 @@ namespace JallaLin
 		
 		/// <summary>
 		/// Syncs once, then sends each page at word address i*128, since 128 words are 256 bytes.
-		/// Per-page send results are not checked, and the checksums collected here are not sent.
+		/// Stops with false at the first address or page the device refuses. The checksums
+		/// collected here are not sent.
 		/// </summary>
 		public bool Program( AvrImage avrImg , Serial com , char target )
 		{
@@ -23,8 +24,10 @@ namespace JallaLin
 			{
 				curr_page = i;
 
-				SendAddress( com , (ushort)(i*128) );
-				ProgramPage( com , target , avrImg.GetPaddedPage( i ) );
+				if( !SendAddress( com , (ushort)(i*128) ) )
+				    return false;
+				if( !ProgramPage( com , target , avrImg.GetPaddedPage( i ) ) )
+				    return false;
 				checksums[ i ] = new Hex( avrImg.GetPageCksum( i ) );
 			}
 			
@@ -212,9 +215,9 @@ namespace JallaLin
 				
 				Console.WriteLine( "recv: " );
 				
-				// This counts down the parameter itself, so a retry after a failed trailing 0x10
-				// reads zero bytes.
-				for( ; length > 0 ; length-- )
+				// Counts down a copy of the length, so a retry after a failed trailing 0x10 reads
+				// the whole page again.
+				for( int left = length ; left > 0 ; left-- )
 				{
 					com.WaitForResponse(); 
 					Hex r_hex = com.NextHex();
