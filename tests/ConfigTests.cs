@@ -56,6 +56,10 @@ namespace Tests
             Assert.Equal(12, config.EnsureInt("count"));
             Assert.Equal("slow", config.GetStr("mode"));
             Assert.Equal("12", config.GetStr("count"));
+
+            Config bare = new Config(TestFiles.Write(dir, "bare.cfg", "speed"));
+            Console.SetIn(new StringReader("normal\n"));
+            Assert.Equal("normal", bare.EnsureStr("speed", new[] { "slow", "normal" }));
         }
     }
 }

@@ -181,7 +181,7 @@ namespace JallaLin
         	{
         		foreach( string check in set )
         		{
-        			if( prompt.Equals( check ) )
+        			if( check.Equals( prompt ) )
         			{
         				Set( key , prompt );
         				return prompt;
