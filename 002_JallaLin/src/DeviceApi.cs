@@ -33,12 +33,14 @@ namespace JallaLin {
         
         /// <summary>
         /// When the reply starts with the echoed command and has a newline, returns only the second
-        /// line. For example "getid\n1234" gives "1234".
+        /// line. For example "getid\n1234" gives "1234", and the echo alone gives "".
         /// </summary>
         public string TrimEcho(string recv, string echo) {
             if (recv.IndexOf(echo) == 0)
                 if (!(recv.IndexOf("\n") < 0))
                     return recv.Split('\n')[1].Trim();
+                else
+                    return "";
             return recv;
         }
         

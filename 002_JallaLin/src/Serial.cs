@@ -39,7 +39,8 @@ namespace JallaLin {
         }
         
         public bool OpenPort(string com, int baud) {
-            // Creates a new SerialPort without closing the previous one.
+            // Closes the previous port before creating a new SerialPort.
+            ClosePort();
             port = new SerialPort(com);
             port.BaudRate = baud;
 

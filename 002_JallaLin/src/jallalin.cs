@@ -192,10 +192,10 @@ namespace JallaLin {
 		// remove an element from the tail of the list
 		public E RemoveFromTail () {
 			Node<E> n = tail;
-			// Throws on an empty list; head still points at the removed node when this was the
-			// last element.
+			// Throws on an empty list.
 			tail = tail.GetLeft();
 			if(tail != null) tail.SetRight(null);
+			else head = null;
 			size--;
 			return n.GetData();
 		}
@@ -392,17 +392,18 @@ namespace JallaLin {
 	// telnet interface wrapper to make socket connection/transfer easy
 	public class Telnet {
 		/// <summary>
-		/// One static socket is shared by every caller; Connect replaces it without closing the
-		/// previous one.
+		/// One static socket is shared by every caller; Connect closes the previous one before
+		/// replacing it, and closes its own when the connect fails.
 		/// </summary>
 		private static Socket socket;
 		// opens socket and connects to server ip
 		public static bool Connect (string ip_string, int port) {
+			if(socket != null) socket.Close();
 			socket = new Socket(AddressFamily.InterNetwork,SocketType.Stream, ProtocolType.Tcp);
 			try {
 				socket.Connect(IPAddress.Parse(ip_string),port);
 				return true;
-			} catch { return false; }
+			} catch { socket.Close(); return false; }
 		}
 
 		public static bool Connected () {
@@ -457,6 +458,7 @@ namespace JallaLin {
 		public static int GetHour () {
 			int h = System.DateTime.Now.Hour;
 			while(h > 12) h -= 12;
+			if(h == 0) h = 12;
 			return h;
 		}
 		public static int GetMinute () {
@@ -506,6 +508,7 @@ namespace JallaLin {
 			p.Start();
 			// Blocks until jsmin exits; its exit code is not checked.
 			p.WaitForExit();
+			p.Close();
 		}
 	}
 
