@@ -104,10 +104,10 @@ namespace JallaLin
 			{
 				Console.WriteLine( "sent: " + new Hex( (byte)0x55 ) + " " + addr_lo + " " + addr_hi + " " + new Hex( "0x20" ) );
 				
-				com.SendByte( (byte)0x55 );
+				com.SendByte( 0x55 );
 				com.SendByte( addr_lo.GetByte() );
 				com.SendByte( addr_hi.GetByte() );
-				com.SendByte( (byte)0x20 );
+				com.SendByte( 0x20 );
 				
 				try
 				{
@@ -150,7 +150,7 @@ namespace JallaLin
 			// The whole frame is resent on every retry, and the data is logged again each time.
 			for( int i = 0 ; i < PROG_TRIES ; i++ )
 			{
-				com.SendByte( (byte)0x64 );
+				com.SendByte( 0x64 );
 				com.SendByte( hi_bc );
 				com.SendByte( lo_bc );
 				com.SendByte( (byte)target );
@@ -161,7 +161,7 @@ namespace JallaLin
 					com.SendByte( hex.GetByte() );
 				}
 					
-				com.SendByte( (byte)0x20 );
+				com.SendByte( 0x20 );
 
 				Console.WriteLine();
 				
@@ -196,11 +196,11 @@ namespace JallaLin
 			{
 				Console.WriteLine( "sent: " + new Hex( "0x74" ) + " " + hi_bc + " " + lo_bc + " " + new Hex( "0x20" ) );
 				
-				com.SendByte( (byte)0x74 );
+				com.SendByte( 0x74 );
 				com.SendByte( hi_bc.GetByte() );
 				com.SendByte( lo_bc.GetByte() );
 				com.SendByte( (byte)target );
-				com.SendByte( (byte)0x20 );
+				com.SendByte( 0x20 );
 				
 				try
 				{

@@ -1,8 +1,6 @@
 using System.Text;
 using System.Threading;
 
-using JallaLin;
-
 namespace JallaLin {
 
     /// <summary>

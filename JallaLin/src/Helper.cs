@@ -111,16 +111,16 @@ namespace JallaLin
         /// <summary>
         /// Needs six dash-separated groups of two hex digits, for example "00-1A-2B-3C-4D-5E".
         /// </summary>
-        public static bool CheckMAC(string macIP) {
-            string[] strIPsplit = macIP.Split('-');
-            if (strIPsplit.Length != 6)
+        public static bool CheckMAC(string strMAC) {
+            string[] strMACSplit = strMAC.Split('-');
+            if (strMACSplit.Length != 6)
                 return false;
-            foreach (string strIPpart in strIPsplit) {
-                if (strIPpart.Length != 2)
+            foreach (string strMACpart in strMACSplit) {
+                if (strMACpart.Length != 2)
                     return false;
-                if (!Binary.IsHexChar(strIPpart[0]))
+                if (!Binary.IsHexChar(strMACpart[0]))
                     return false;
-                if (!Binary.IsHexChar(strIPpart[1]))
+                if (!Binary.IsHexChar(strMACpart[1]))
                     return false;
             }
             return true;

@@ -1,7 +1,5 @@
 using System;
 
-using JallaLin;
-
 namespace JallaLin {
 
     /// <summary>

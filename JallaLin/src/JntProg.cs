@@ -102,12 +102,12 @@ namespace JallaLin
 			byte[] bytes_Flags = ToBytePair( jntImg.Flags );
 			
 			// The metadata is placed by target: 60000 for 'E', else 60500. It is always sent with
-			// target 'E' (0x45).
+			// target 'E'.
 			ushort mem_addrs = (ushort)( target == 'E' ? 60000 : 60500 );
 
 			SendAddress( com , mem_addrs );
 			
-			ProgramPage( com , (char)0x45 , new Hex[] { new Hex( bytes_PageCount[ 0 ] ) ,
+			ProgramPage( com , 'E' , new Hex[] { new Hex( bytes_PageCount[ 0 ] ) ,
 												new Hex( bytes_PageCount[ 1 ] ) ,
 												new Hex( bytes_AppID[ 0 ] ) , 
 												new Hex( bytes_AppID[ 1 ] ) ,

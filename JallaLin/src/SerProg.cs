@@ -132,7 +132,7 @@ namespace JallaLin
 			if( !api.WriteEeprom( com , 120010 + jntImg.BootAddr , null_2bytes , wr_sleep_ms ) )
 					return false;
 
-			int wr_sleep = 0;
+			int block_index = 0;
 			
 			// Writes the checksums in blocks of 64, one block per 64 bytes from +120500. For
 			// example, 130 pages give blocks of 64, 64 and 2.
@@ -143,10 +143,10 @@ namespace JallaLin
 
 				checksums = Helper.Subset( checksums , block.Length , checksums.Length );
 				
-				if( !api.WriteEeprom( com , 120500 + (wr_sleep*64) + jntImg.BootAddr , block , wr_sleep_ms ) )
+				if( !api.WriteEeprom( com , 120500 + (block_index*64) + jntImg.BootAddr , block , wr_sleep_ms ) )
 						return false;
 
-				if( block.Length == 64 ) wr_sleep++;	
+				if( block.Length == 64 ) block_index++;	
 				
 			}
 			

@@ -3,8 +3,6 @@ using System.IO.Ports;
 using System.Text;
 using System.Threading;
 
-using JallaLin;
-
 namespace JallaLin {
     /// <summary>
     /// Received bytes are queued by the DataReceived handler (under Mono, by HasByte) and read off the head
@@ -121,7 +119,7 @@ namespace JallaLin {
 
         public void Flush() {
             while (HasByte()) {
-                Hex hex = NextHex();        
+                NextHex();
             }
         }
         
@@ -154,10 +152,10 @@ namespace JallaLin {
         /// Takes the next byte without waiting and throws when it is not in the list; an empty
         /// queue is read as 0x00.
         /// </summary>
-        public Hex ExpectResponse(Hex[] list) {
+        public Hex ExpectResponse(Hex[] expected) {
             Hex hex = NextHex();
-            for (int i = 0; i < list.Length; i++) {
-                if (list[i].Equals(hex)) {
+            for (int i = 0; i < expected.Length; i++) {
+                if (expected[i].Equals(hex)) {
                     return hex;
                 }
             }

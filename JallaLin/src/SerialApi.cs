@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using JallaLin;
 
 namespace JallaLin 
 {
@@ -171,8 +170,7 @@ namespace JallaLin
         /// </summary>
         public static string MakeWriteCommand(int addr, byte[] data)
         {
-            string data1 = to_hex_stream(data);
-            return "api/eep/w/" + addr + "/" + data.Length + "/" + data1 + "\r\n";
+            return "api/eep/w/" + addr + "/" + data.Length + "/" + to_hex_stream(data) + "\r\n";
         }
     }
 }

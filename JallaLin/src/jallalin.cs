@@ -250,22 +250,20 @@ namespace JallaLin {
 	public class Http {
 		// time-out specific class
 		private class TimedWebClient : WebClient {
-			private int d;
-			public int Timeout { get { return d; } set { d = value; } }
+			private int timeout;
+			public int Timeout { get { return timeout; } set { timeout = value; } }
 			public TimedWebClient() { Timeout = 600000; }
 			protected override WebRequest GetWebRequest (Uri address) {
-				WebRequest w = base.GetWebRequest (address);
-				w.Timeout = this.Timeout;
-				return w;
+				WebRequest request = base.GetWebRequest (address);
+				request.Timeout = this.Timeout;
+				return request;
 			}
 		}
 		
 		// downloads webpage as string
 		public static string Download (string URL) {
-			TimedWebClient web;
 			// Five seconds per request, overriding the ten-minute default set by the constructor.
-			var certHandler = new TimedWebClient { Timeout = 5*1000 };
-			web = certHandler;
+			TimedWebClient web = new TimedWebClient { Timeout = 5*1000 };
 			
 			// The second argument is the obsolete dontEscape flag, so the query text with its '|'
 			// separators is used as written.
@@ -284,7 +282,7 @@ namespace JallaLin {
 			try {
 			// Probe request only; any failure here becomes a "cannot connect" exception, and the
 			// reply itself is discarded.
-			string trash = Http.Download("http://"+ip+"/test");
+			Http.Download("http://"+ip+"/test");
 			
 			// Set only after the probe succeeds, so a constructed instance always has a reachable
 			// base address.
