@@ -77,7 +77,6 @@ namespace ALMS20L
 
         public string telnet_send(string ip, string command)
         {
-            string send = command;
             string recv = string.Empty;
             try
             {
@@ -86,7 +85,7 @@ namespace ALMS20L
                 if (Telnet.Connect(ip, 23))
                 {
                     saved_ip = ip;
-                    Telnet.SendString(send);
+                    Telnet.SendString(command);
                     // Waits a fixed 200 ms before one Receive call, so a reply arriving later or
                     // longer than 250 bytes is cut short or lost.
                     Thread.Sleep(200);
@@ -276,7 +275,6 @@ namespace ALMS20L
         public void percent_textbox_changed(int index, int chan, int ac_dc)
         {
             TextBox   myTextBox = myVisuals.get_percent_textbox(index, chan, ac_dc);
-            string    text      = myTextBox.Text;
             if (is_init)
             {
                 myTextBox.BackColor = Color.Yellow;
@@ -288,7 +286,6 @@ namespace ALMS20L
         public void time_textbox_changed(int index)
         {
             TextBox   myTextBox = myVisuals.get_seconds_textbox(index);
-            string    text      = myTextBox.Text;
             if (is_init)
             {
                 myTextBox.BackColor = Color.Yellow;
