@@ -39,7 +39,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A1_StartRunsInit()
+        public void StartRunsInit()
         {
             Assert.Equal("Version 2019-10-22", Find("versionLabel").Text);
             Assert.Equal("192.168.10.31", Find("ipTextBox").Text);
@@ -56,7 +56,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A2_AddressEntryChecksAndTrims()
+        public void AddressEntryChecksAndTrims()
         {
             Control ip = Find("ipTextBox"), connect = Find("connectButton");
             ip.Text = "127.0.0";
@@ -78,7 +78,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A3_ConnectFillsFromDevice()
+        public void ConnectFillsFromDevice()
         {
             device.Name = "Hall";
             device.SceneNames[5] = "Night";
@@ -103,7 +103,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A4_SceneButtonRecalls()
+        public void SceneButtonRecalls()
         {
             Connect();
             ((Button)Find("scene4Button")).PerformClick();
@@ -111,7 +111,7 @@ namespace Tests
         }
 
         [Fact]
-        public void A5_EditAndSaveScene()
+        public void EditAndSaveScene()
         {
             Connect();
             Control box = Find("SCN3_CH2_AC_TextBox");

@@ -61,7 +61,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_AvrProgProgramsFlash()
+        public void AvrProgProgramsFlash()
         {
             AvrImage image = new AvrImage(TestFiles.Hex(dir, 300));
             AvrBootloader bootloader = new AvrBootloader();
@@ -76,7 +76,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L3_AvrProgStopsWhenRefusedAndRetriesAPageRead()
+        public void AvrProgStopsWhenRefusedAndRetriesAPageRead()
         {
             AvrImage image = new AvrImage(TestFiles.Hex(dir, 300));
             FaultyBootloader bootloader = new FaultyBootloader();
@@ -93,7 +93,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L4_JntProgProgramsEepromOverBootloader()
+        public void JntProgProgramsEepromOverBootloader()
         {
             JntImage image = new JntImage(TestFiles.Hex(dir, 300),
                 TestFiles.Params(dir, "app | 5", "pcb | 7", "ver | 2.3.4", "flg | 3"));

@@ -7,7 +7,7 @@ namespace Tests
     public class CollectionTests
     {
         [Fact]
-        public void L15_LinkedListQueueStack()
+        public void LinkedListQueueStack()
         {
             LinkedList<int> list = new LinkedList<int>();
             list.Add(2);
@@ -40,7 +40,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L15_ArrayListGrowsAndRemoves()
+        public void ArrayListGrowsAndRemoves()
         {
             ArrayList<string> list = new ArrayList<string>();
             for (int i = 0; i < 25; i++)
@@ -74,7 +74,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L15_BinaryTreePutGetRemove()
+        public void BinaryTreePutGetRemove()
         {
             BinaryTree<int, string> tree = Tree(50, 30, 70);
             tree.Put(30, "new");

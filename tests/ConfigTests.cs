@@ -22,7 +22,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L13_ConfigLoadsAsksSavesAndReads()
+        public void ConfigLoadsAsksSavesAndReads()
         {
             Console.SetIn(new StringReader("\nbob\n"));
             Config config = new Config(TestFiles.Write(dir, "app.cfg",
@@ -46,7 +46,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L13_EnsureAsksUntilValid()
+        public void EnsureAsksUntilValid()
         {
             Config config = new Config();
             config.Set("mode", "fast");

@@ -15,7 +15,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L14_ConsoleInput()
+        public void ConsoleInput()
         {
             Console.SetIn(new StringReader("\n\n hello \n 42 \na b  c\ngo\nstop\n"));
             Assert.Equal(" hello ", ConsoleIn.GetStringInput());
@@ -34,7 +34,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L14_ReaderAndWriter()
+        public void ReaderAndWriter()
         {
             string file = Path.Combine(TestFiles.Folder(), "notes.txt");
             Assert.False(Reader.FileExists(file));

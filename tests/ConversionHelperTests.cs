@@ -9,7 +9,7 @@ namespace Tests
     public class ConversionHelperTests
     {
         [Fact]
-        public void L16_HexAndBinaryConversions()
+        public void HexAndBinaryConversions()
         {
             Assert.Equal(new byte[] { 0x0A, 0xFF, 0x10 }, Binary.HexStrToBytes("0aFF10"));
             Assert.Equal("0A", Binary.ByteToHexPair(10));
@@ -31,7 +31,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L16_HexNibsQuadPair()
+        public void HexNibsQuadPair()
         {
             Hex hex = new Hex("0x1F");
             Assert.Equal(0x1F, hex.GetByte());
@@ -52,7 +52,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L17_Helpers()
+        public void Helpers()
         {
             Assert.Equal(new[] { 3, 4, 5 }, Helper.Subset(new[] { 1, 2, 3, 4, 5, 6 }, 2, 5));
             Assert.Equal("abcdefghijklmnopqrstuvwxy...", Helper.Shorten("abcdefghijklmnopqrstuvwxyz0123"));
@@ -72,7 +72,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L17_CopyFolder()
+        public void CopyFolder()
         {
             string src = TestFiles.Folder(), dst = TestFiles.Folder();
             TestFiles.Write(src, "top.txt", "top");

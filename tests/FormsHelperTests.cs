@@ -30,7 +30,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L18_ControlAndMenuHandlersToggle()
+        public void ControlAndMenuHandlersToggle()
         {
             ControlHandler control = new ControlHandler(button);
             control.Disable();
@@ -54,7 +54,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L18_ComListHandlerListsPorts()
+        public void ComListHandlerListsPorts()
         {
             ComListHandler list = new ComListHandler(combo);
             list.LoadComPorts();
@@ -69,7 +69,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L18_ProgressBarUpdatesFromAnotherThread()
+        public void ProgressBarUpdatesFromAnotherThread()
         {
             Thread worker = new Thread(() =>
             {
@@ -101,7 +101,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L18_PromptConfirm()
+        public void PromptConfirm()
         {
             Assert.True(Confirm("OK"));
             Assert.False(Confirm("Cancel"));

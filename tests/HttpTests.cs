@@ -38,7 +38,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L7_HttpApiEeprom()
+        public void HttpApiEeprom()
         {
             Assert.Equal("JNT device stand-in", Http.Download("http://" + ip + "/test"));
             HttpApi api = new HttpApi(ip);
@@ -58,7 +58,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L7_WriteEepromGivesUpOnWrongChecksum()
+        public void WriteEepromGivesUpOnWrongChecksum()
         {
             HttpListener wrong = new HttpListener();
             int other = FreePort();
@@ -92,7 +92,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L5_JntProgProgramsOverHttp()
+        public void JntProgProgramsOverHttp()
         {
             string dir = TestFiles.Folder();
             JntImage image = new JntImage(TestFiles.Hex(dir, 300),

@@ -10,7 +10,7 @@ namespace Tests
         string dir = TestFiles.Folder();
 
         [Fact]
-        public void L1_HexFileGivesRecordsAndPages()
+        public void HexFileGivesRecordsAndPages()
         {
             byte[] data = TestFiles.Data(300);
             IntelHex hex = new IntelHex(TestFiles.Hex(dir, 300));
@@ -28,7 +28,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L1_ExtendedAddressMovesToSecondSegment()
+        public void ExtendedAddressMovesToSecondSegment()
         {
             IntelHex hex = new IntelHex(TestFiles.Hex(dir, 0x10002));
             Assert.Equal(0x10002, hex.ByteCount);
@@ -37,7 +37,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L1_WrongRecordsAreRefused()
+        public void WrongRecordsAreRefused()
         {
             string[] good = TestFiles.Records(32);
             Exception e = Assert.Throws<Exception>(() => new IntelHex(TestFiles.Write(dir, "gap.hex", good[0], TestFiles.Record(0x20, 0, new byte[16]))));
@@ -53,7 +53,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L2_JntImageFromParameters()
+        public void JntImageFromParameters()
         {
             JntImage image = new JntImage(TestFiles.Hex(dir, 300),
                 TestFiles.Params(dir, "# image", "app | 5", "pcb | 7", "ver | 2.3.4", "flg | 0x0003", "addr | 4096"));
@@ -74,7 +74,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L2_JntImageLimits()
+        public void JntImageLimits()
         {
             string fits = TestFiles.Hex(dir, 467 * 256);
             JntImage image = new JntImage(fits, 1, 2, 0x0100, 0, 0);

@@ -25,7 +25,7 @@ namespace Tests
     public class SerialTests
     {
         [Fact]
-        public void L10_SerialSendsReceivesWaitsAndExpects()
+        public void SerialSendsReceivesWaitsAndExpects()
         {
             Assert.False(new Serial().OpenPort("/dev/no-such-port", 115200));
             Serial a = Line.Open(Line.A), b = Line.Open(Line.B);
@@ -74,7 +74,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L9_DeviceApiCommands()
+        public void DeviceApiCommands()
         {
             DeviceApi api = new DeviceApi();
             Assert.Equal(device.Id, api.ReadID(com, 100, 3));
@@ -103,7 +103,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L8_SerialApiEeprom()
+        public void SerialApiEeprom()
         {
             SerialApi api = new SerialApi();
             byte[] data = { 0xFF, 0x02, 0x30, 0x00 };
@@ -116,7 +116,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L6_SerProgWritesImageMetadataAndChecksums()
+        public void SerProgWritesImageMetadataAndChecksums()
         {
             string dir = TestFiles.Folder();
             JntImage image = new JntImage(TestFiles.Hex(dir, 300),

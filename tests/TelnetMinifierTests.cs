@@ -12,7 +12,7 @@ namespace Tests
     public class TelnetMinifierTests
     {
         [Fact]
-        public void L11_TelnetConnectsSendsReceivesCloses()
+        public void TelnetConnectsSendsReceivesCloses()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -44,7 +44,7 @@ namespace Tests
         }
 
         [Fact]
-        public void L12_MinJSWritesMinifiedScript()
+        public void MinJSWritesMinifiedScript()
         {
             string dir = TestFiles.Folder();
             string input = TestFiles.Write(dir, "in put.js", "// add two numbers", "function add ( a, b ) {", "    /* sum */", "    return a + b;", "}");
